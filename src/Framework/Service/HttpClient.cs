@@ -157,7 +157,7 @@ namespace Framework.Service {
 	    public static int ProgressPercent { get; set; }
 
         public static T MakeAPIRequest<T>(HttpVerb method, string serviceUrl, string postData, HttpFormat format = HttpFormat.None) {
-			string requestApiUrl = "http://dev.nortatia.com/api" + FormatRequestUrlWithSlashes(serviceUrl);
+			string requestApiUrl = (Environment.GetEnvironmentVariable("MEDIACENTER_API_URL") ?? "http://dev.nortatia.com/api") + FormatRequestUrlWithSlashes(serviceUrl);
             if(production) {
 				requestApiUrl = "https://www.nortatia.com/api" + FormatRequestUrlWithSlashes(serviceUrl);
 			}
@@ -167,7 +167,7 @@ namespace Framework.Service {
 		}
 
         public static T MakeAPIRequestWithImage<T>(string serviceUrl, byte[] data,string strData) {
-            string  requestApiUrl = "http://dev.nortatia.com/api" + serviceUrl+"?" + strData;
+            string  requestApiUrl = (Environment.GetEnvironmentVariable("MEDIACENTER_API_URL") ?? "http://dev.nortatia.com/api") + serviceUrl+"?" + strData;
             if (production)
             {
                 requestApiUrl = "https://www.nortatia.com/api" + serviceUrl + "?" + strData;
