@@ -136,7 +136,9 @@ namespace Framework.Libraries
                 String data = null;
                 // Http MakeAPIRequest returns a ServerResponse class if the HTTP status code is a 200 (Typed Class)
                 // if a HTTP status code is a 400 - then a ServiceException is thrown
-                return HttpClient.MakeAPIRequest<ServerResponse>(HttpClient.HttpVerb.GET, "/admin/cacheclear", data);
+                var response = HttpClient.MakeAPIRequest<ServerResponse>(HttpClient.HttpVerb.GET, "/admin/cacheclear", data);
+                message = response.message;
+                return response;
             }
             catch
             {

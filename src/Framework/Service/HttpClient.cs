@@ -223,7 +223,7 @@ namespace Framework.Service {
 
         public static T SendRequest<T>(string URI, object contentData, string contentType, HttpVerb method, HttpFormat format = HttpFormat.None) {
 			// check/fix to ensure format is full URL
-			var request = (HttpWebRequest) WebRequest.Create(FormatRequestUrl(URI));
+			var request = (HttpWebRequest) WebRequest.Create(FormatRequestUrl(URI) + (method == HttpVerb.GET ? "?" + contentData : ""));
 			request.Method = method.ToString();
 			request.ContentType = contentType;
             ServicePointManager.Expect100Continue = false;
@@ -236,6 +236,7 @@ namespace Framework.Service {
 						contentData = FormUrlSerializer.Encode((string) contentData);
 						goto default;
 					default:
+						if (method != HttpVerb.GET)
 						using (var sw = new StreamWriter(request.GetRequestStream())) {
 							sw.Write(contentData);
 							sw.Flush();
