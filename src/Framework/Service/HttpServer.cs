@@ -103,6 +103,7 @@ namespace Framework.Service {
 			psi.CreateNoWindow = true;
 			psi.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
 			psi.UseShellExecute = true;
+			System.Diagnostics.Process.Start(psi).WaitForExit();
 		}
 
 	
