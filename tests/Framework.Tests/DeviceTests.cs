@@ -36,7 +36,7 @@ namespace Framework.Tests {
 			}
 		}
 
-		/// <summary>runs the tests by name: the server, which can't start again, is stopped by the last</summary>
+		/// <summary>runs the tests by name: the server is stopped by the last</summary>
 		public class ByName : ITestCaseOrderer {
 			public IEnumerable<TTestCase> OrderTestCases<TTestCase>(IEnumerable<TTestCase> testCases) where TTestCase : ITestCase {
 				return testCases.OrderBy(t => t.TestMethod.Method.Name);
@@ -49,7 +49,7 @@ namespace Framework.Tests {
 			if (request.Url == "online")
 				HttpServer.Respond(request.Sender, Encoding.ASCII.GetBytes("online"), "text/plain");
 			else if (request.Url == "info")
-				HttpServer.Respond(request.Sender, new ServerInfo { userId = "Ada@example.com", syncVersion = "7" }, "application/json", HttpClient.HttpFormat.Json);
+				HttpServer.Respond(request.Sender, new ServerInfo { userId = "Adà@example.com", syncVersion = "7" }, "application/json", HttpClient.HttpFormat.Json);
 			else if (request.Url == "song")
 				HttpServer.Respond(request.Sender, Song, "audio/mpeg");
 			else if (request.Url == "image")
@@ -107,12 +107,20 @@ namespace Framework.Tests {
 
 			HttpServer.StopServer();
 			Assert.False(Online(Url));
+
+			var taken = new TcpListener(IPAddress.Parse(Network.GetLocalIPAddress()), 16961);
+			taken.Start();
+			Assert.ThrowsAny<Exception>(() => HttpServer.StartServer(App));
+			taken.Stop();
+			HttpServer.StartServer(App);
+			Assert.True(Online(Url));
+			HttpServer.StopServer();
 		}
 
 		[Fact]
 		public void ChecksAnotherDevice() {
 			Assert.True(RemoteDevice.IsOnline<byte[]>(Url, null));
-			Assert.True(RemoteDevice.IsOnline<ServerInfo>(Url, "ada@EXAMPLE.com"));
+			Assert.True(RemoteDevice.IsOnline<ServerInfo>(Url, "adà@EXAMPLE.com"));
 			Assert.False(RemoteDevice.IsOnline<ServerInfo>(Url, "grace@example.com"));
 			Assert.True(RemoteDevice.VerifySyncVersion(Url, "7"));
 			Assert.False(RemoteDevice.VerifySyncVersion(Url, "6"));
@@ -120,13 +128,14 @@ namespace Framework.Tests {
 			Assert.Throws<ServiceException>(() => RemoteDevice.IsOnline<byte[]>(deadUrl, null));
 
 			var pings = new BlockingCollection<HttpEvent>();
+			var otherPings = new BlockingCollection<HttpEvent>();
 			HttpClient.MakeDevicePingAsync<byte[]>(Url, "/online", "desk", "tag", pings.Add);
+			HttpClient.MakeDevicePingAsync<byte[]>(deadUrl, "/online", "phone", null, otherPings.Add);
 			var ping = Next<PingEvent>(pings);
 			Assert.True(ping.found);
 			Assert.Equal("desk", ping.id);
 			Assert.Equal("tag", ping.obj);
-			HttpClient.MakeDevicePingAsync<byte[]>(deadUrl, "/online", "phone", null, pings.Add);
-			ping = Next<PingEvent>(pings);
+			ping = Next<PingEvent>(otherPings);
 			Assert.False(ping.found);
 			Assert.Equal("phone", ping.id);
 		}

@@ -46,11 +46,11 @@ namespace Framework.Service {
                     ((sender, e) => {
                         try {
                             if (e.Result.Length > 0)                                                            
-                               callback(new PingEvent() {obj = obj, id = deviceID, found = true});                                                               
+                               userCallback(new PingEvent() {obj = obj, id = deviceID, found = true});                                                               
                         }
                         catch (Exception) {
-                            if (callback != null)                            
-                                    callback(new PingEvent() {obj = obj, id = deviceID, found = false});
+                            if (userCallback != null)                            
+                                    userCallback(new PingEvent() {obj = obj, id = deviceID, found = false});
                         }
                     });
 
@@ -91,22 +91,22 @@ namespace Framework.Service {
 						}
                         webClient.DownloadProgressChanged += ((sender, e) => {
 							                                  double progressPercent = double.Parse(e.BytesReceived.ToString()) / double.Parse(e.TotalBytesToReceive.ToString()) * 100;
-							                                  callback(new StreamingProgressEvent {bytesReceived = e.BytesReceived, progressPercent = (int)progressPercent});
+							                                  userCallback(new StreamingProgressEvent {bytesReceived = e.BytesReceived, progressPercent = (int)progressPercent});
 						                                  });
                        
                         webClient.DownloadDataCompleted += ((sender, e) => {
                                                             ProgressPercent = 100;
 							                                if (e.Cancelled) {
                                                                 remoteSong = null;
-								                                callback(new ErrorEvent{error = "Error on remote device download - " + e.Error.Message});
+								                                userCallback(new ErrorEvent{error = "Error on remote device download - " + e.Error.Message});
 							                                } else {
 							                                    try {
 							                                        remoteSong = e.Result;
-							                                        callback(new StreamingDoneEvent {media = e.Result});
+							                                        userCallback(new StreamingDoneEvent {media = e.Result});
 							                                    }  catch (Exception exe)
 							                                    {
 							                                        remoteSong = null;
-							                                        callback(new ErrorEvent { error = "Error on remote device download - " + exe.Message });
+							                                        userCallback(new ErrorEvent { error = "Error on remote device download - " + exe.Message });
 							                                    }
 							                                }
                                                             webClient.Dispose();	
@@ -122,7 +122,10 @@ namespace Framework.Service {
                         }
 
                         if(typeof(Bitmap)==typeof(T)) {
-                            return (T) (object) new Bitmap(stream);
+                            // the bitmap reads its stream for as long as it lives: it gets a copy that stays open
+                            var memory = new MemoryStream();
+                            stream.CopyTo(memory);
+                            return (T) (object) new Bitmap(memory);
                         }
 
                         // Read the JSON response (it is usually in a WebException when an error occurs).

@@ -22,7 +22,9 @@ namespace Framework.Service {
             if (String.IsNullOrEmpty(Network.GetLocalIPAddress()))
                 throw new HttpListenerException(1003, "Unable to acquire local IP address. Cannot start server");
 
-            Task.Factory.StartNew(() => {
+            stopServer = false;
+            var listening = new TaskCompletionSource<bool>();
+            var server = Task.Factory.StartNew(() => {
                                           string address = Network.GetNetworkUrl() + "/";
                                           
                                           try {
@@ -41,6 +43,7 @@ namespace Framework.Service {
                                           }
                                           Log.Debug("server is listening");
                                           callback = userCallback;
+                                          listening.SetResult(true);
 
                                           while ( !stopServer ) {
                                                     IAsyncResult result = listener.BeginGetContext(   ListenerCallback, listener   );
@@ -48,6 +51,10 @@ namespace Framework.Service {
                                                     result.AsyncWaitHandle.WaitOne();
                                           }
                                       });
+            // the caller learns whether the server listens: a failed start throws here
+            Task.WaitAny(server, listening.Task);
+            if (server.IsFaulted)
+                throw server.Exception.InnerException;
 		}
 
 
@@ -78,7 +85,7 @@ namespace Framework.Service {
 			var response = ((HttpListenerContext)sender).Response;
 			byte[] buffer;
 			if(format==HttpClient.HttpFormat.Json) {
-				buffer = Encoding.ASCII.GetBytes(HttpClient.SerializeToJsonObject(data));
+				buffer = Encoding.UTF8.GetBytes(HttpClient.SerializeToJsonObject(data));
 			} else if(data.GetType()!=typeof(byte[])) { 
 				var formatter = new BinaryFormatter();
 				var stream = new MemoryStream();

@@ -50,7 +50,7 @@ namespace Framework.Service {
 
 				adapters[count].address =  macAddress;
 
-				if (macAddress != null)
+				if (macAddress != string.Empty)
 					break;
 
 				count++;

@@ -14,7 +14,7 @@ namespace Framework.Service{
             if ( !NetworkInterface.GetIsNetworkAvailable() )
                 return null;
             var host = Dns.GetHostEntry(Dns.GetHostName());
-			return host.AddressList.FirstOrDefault(ip => ip.AddressFamily == AddressFamily.InterNetwork).ToString();
+			return host.AddressList.FirstOrDefault(ip => ip.AddressFamily == AddressFamily.InterNetwork)?.ToString();
 		}
 
         public static string GetListeningPort() {
