@@ -108,7 +108,7 @@ namespace Framework.Tests {
 			HttpServer.StopServer();
 			Assert.False(Online(Url));
 
-			var taken = new TcpListener(IPAddress.Parse(Network.GetLocalIPAddress()), 16961);
+			var taken = new TcpListener(IPAddress.Parse(Network.GetLocalIPAddress()), int.Parse(Network.GetListeningPort()));
 			taken.Start();
 			Assert.ThrowsAny<Exception>(() => HttpServer.StartServer(App));
 			taken.Stop();

@@ -31,7 +31,7 @@ namespace Framework.Libraries
                                 FormUrlSerializer.Encode("token", token) + "&" +
                                 FormUrlSerializer.Encode("deviceid", deviceId) + "&" +
                                 FormUrlSerializer.Encode("name", libraryName) + "&" +
-                                FormUrlSerializer.Encode("version", (int?)version) + "&" +
+                                FormUrlSerializer.Encode("version", version) + "&" +
                                 FormUrlSerializer.Encode("library", HttpClient.SerializeToJsonObject(library));
                 // Http MakeAPIRequest returns a LibraryInfo class if the HTTP status code is a 200 (Typed Class)
                 // if a HTTP status code is a 400 - then a ServiceException is thrown
@@ -157,7 +157,7 @@ namespace Framework.Libraries
                                 FormUrlSerializer.Encode("token", token) + "&" +
                                 FormUrlSerializer.Encode("deviceid", deviceId) + "&" +
                                 FormUrlSerializer.Encode("name", libraryName) + "&" +
-                                FormUrlSerializer.Encode("version", (int?)version) + "&" +
+                                FormUrlSerializer.Encode("version", version) + "&" +
                                 FormUrlSerializer.Encode("library", HttpClient.SerializeToJsonObject(library));
                 // Http MakeAPIRequest returns a LibraryInfo class if the HTTP status code is a 200 (Typed Class)
                 // if a HTTP status code is a 400 - then a ServiceException is thrown
