@@ -125,6 +125,7 @@ namespace Framework.Service {
                             // the bitmap reads its stream for as long as it lives: it gets a copy that stays open
                             var memory = new MemoryStream();
                             stream.CopyTo(memory);
+                            memory.Position = 0;
                             return (T) (object) new Bitmap(memory);
                         }
 
